@@ -1,0 +1,14 @@
+/// <summary>
+/// エンディング
+/// </summary>
+public static class Ends
+{
+    public enum EndType
+    {
+        WAKARERO,
+        ROLICON,
+        SWORD_TATE,
+        HELM_KEN,
+        DARK_ELF,
+    }
+}

@@ -1,0 +1,7 @@
+/// <summary>
+/// アイテム定義
+/// </summary>
+public class ItemDef
+{
+    public string itemName;
+}
