@@ -96,7 +96,7 @@ public class Stage5 : Stage
     /// Dropping any item here does nothing unless UseItem accepts the pantsu; only then does the
     /// dialogue run and the stage clear.
     /// </summary>
-    private IEnumerator DropElsOsa()
+    private IEnumerator DropElfOsa()
     {
         var use = stageScreenMgr.UseItem(pantsuDef.itemName, true);
         if (!use)
@@ -111,7 +111,7 @@ public class Stage5 : Stage
 
     public void OnDropElfOsa()
     {
-        Novel(DropElsOsa());
+        Novel(DropElfOsa());
     }
 
     public void OnClickDaElf1()
