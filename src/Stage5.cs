@@ -98,8 +98,7 @@ public class Stage5 : Stage
     /// </summary>
     private IEnumerator DropElfOsa()
     {
-        var use = stageScreenMgr.UseItem(pantsuDef.itemName, true);
-        if (!use)
+        if (!stageScreenMgr.UseItem(pantsuDef.itemName, true))
         {
             yield break;
         }
